@@ -130,7 +130,7 @@ namespace CommonUnit
         #region private variant
         private int FCurFileIndex;
         private int FCurPageIndex;
-        private EnumCtrlClass FEnumCtrl;
+        private EnumCtrl FEnumCtrl;
         private DocObject FileInfoDocObj;
         private OperationCtrl FConvertor;
         internal int FRevId;
@@ -404,7 +404,7 @@ namespace CommonUnit
             {
                 SetPasswordinfo(CurFile, FPageList.CurPage.InAdapterInfo.AdapterObj);
                 int pageCount;
-                InObj.Open(FPageList.CurPage.InAdapterInfo.FileName, TCapability.cpRead, out pageCount);
+                InObj.Open(FPageList.CurPage.InAdapterInfo.FileName, TCapability.emOnlyRead, out pageCount);
                 if (pageCount == -1)
                 {
                     CHeapLog.HeapLog.Log("Password error.");
@@ -421,7 +421,7 @@ namespace CommonUnit
             {
                 int TPageCount = CurFile.TotalPage;
                 string outFile = FPageList.CurPage.OutAdapterInfo.FileName;
-                OutObj.Open(outFile, TCapability.cpWrite, out TPageCount);
+                OutObj.Open(outFile, TCapability.emOnlyWrite, out TPageCount);
                 if (TPageCount < 0)
                 {
                     CHeapLog.HeapLog.Log(WUL.Localization.ML.GetText("sFileconvertFaild"));
@@ -474,7 +474,7 @@ namespace CommonUnit
 
         public void CreateEnumCtrl()
         {
-            FEnumCtrl = new EnumCtrlClass();
+            FEnumCtrl = (EnumCtrl)Microsoft.VisualBasic.Interaction.CreateObject("wsBusinessFiles.EnumCtrl");
         }
 
         public virtual void CheckBeforeStart()
@@ -977,7 +977,7 @@ namespace CommonUnit
             }
             SetPasswordinfo(fileInfo, FInDoc);
             int inPageCount;
-            FInDoc.Open(fileInfo.Source, TCapability.cpRead, out inPageCount);
+            FInDoc.Open(fileInfo.Source, TCapability.emOnlyRead, out inPageCount);
             // -1 from Open marks a wrong password: the file is skipped and its page list cleared.
             // Values below -1 mark it as an error.
             if (inPageCount == -1)
@@ -1023,7 +1023,7 @@ namespace CommonUnit
             }
 
             int outPageCount = 0;
-            FOutDoc.Open(fileInfo.OutFile, TCapability.cpWrite, out outPageCount);
+            FOutDoc.Open(fileInfo.OutFile, TCapability.emOnlyWrite, out outPageCount);
             fileInfo.ReCalcPageList();
             if (FInDoc != null && FOutDoc != null && FConvertor == null)
             {
@@ -1083,7 +1083,7 @@ namespace CommonUnit
             switch (NoteType)
             {
                 #region  Progress
-                case TNoteType.DocObject:
+                case TNoteType.emProcess:
                     {
                         if (FConvertStatus != ConvertStatus.csStop)
                         {
@@ -1106,7 +1106,7 @@ namespace CommonUnit
                         }
                         break;
                     }
-                case TNoteType.OperationObject:
+                case TNoteType.emError:
                     {
                         if (OnProgress != null)
                         {
@@ -1114,11 +1114,11 @@ namespace CommonUnit
                         }
                         break;
                     }
-                case TNoteType.OperationCtrl:
+                case TNoteType.emInfos:
                     {
                         switch (Notify.mInfo)
                         {
-                            case tagNotifyInfo.miConvertFinish:
+                            case __MIDL___MIDL_itf_wsBusinessFiles_0000_0001_0002.emInfoDoneTarget:
                                 {
                                     // A finish that arrives while paused is remembered, not
                                     // processed. Resume replays it so the next page is not lost.
@@ -1130,7 +1130,7 @@ namespace CommonUnit
                                         ProcFinishTarge();
                                     break;
                                 }
-                            case tagNotifyInfo.miConvertCancel:
+                            case __MIDL___MIDL_itf_wsBusinessFiles_0000_0001_0002.emInfoCancelTarget:
                                 ProCancelTarget();
                                 break;
                             default:

@@ -26,11 +26,12 @@ namespace CommonUnit
         }
 
         /// <summary>
-        /// The finalizer releases the COM reference because nothing else here frees it.
+        /// The finalizer releases the COM reference because nothing else here frees it; a log that is
+        /// not a COM object has none.
         /// </summary>
         ~CHeapLog()
         {
-            if (HLog != null)
+            if (HLog != null && System.Runtime.InteropServices.Marshal.IsComObject(HLog))
             {
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(HLog);
             }

@@ -6,10 +6,10 @@ using System.Windows.Forms;
 
 using WUL.Reg;
 
-using CHeapLog;
+using static CommonUnit.CHeapLog;
 using WUL.Forms;
 using System.Diagnostics;
-using iniConfig; 
+using static CommonUnit.iniConfig; 
 using System.IO;
 using System.Text.RegularExpressions;
 using LiveUpdate;

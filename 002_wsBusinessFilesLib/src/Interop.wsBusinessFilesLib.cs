@@ -151,6 +151,55 @@ namespace wsBusinessFilesLib
 			this.Finalize();
 			System.GC.SuppressFinalize(this);
 		}
+
+		/// <summary>
+		/// Unadvises every sink still registered and releases the connection point.
+		/// </summary>
+		public void Finalize()
+		{
+			System.Threading.Monitor.Enter(this);
+			try
+			{
+				if (this.m_ConnectionPoint != null)
+				{
+					foreach (IRevNotify_SinkHelper sink in this.m_aEventSinkHelpers)
+					{
+						this.m_ConnectionPoint.Unadvise(sink.m_dwCookie);
+					}
+					Marshal.ReleaseComObject(this.m_ConnectionPoint);
+					this.m_ConnectionPoint = null;
+					this.m_aEventSinkHelpers = null;
+				}
+			}
+			catch
+			{
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit(this);
+			}
+		}
+	}
+
+	[ComEventInterface(typeof(IRevNotify), typeof(IRevNotify_EventProvider)), TypeLibType((short)16), ComVisible(false)]
+	public interface IRevNotify_Event
+	{
+		event IRevNotify_RevEventHandler Rev;
+	}
+
+	[ComImport, Guid("C7A892D8-9798-4A19-A63D-E413EE1B3EB8"), CoClass(typeof(DocObjectClass))]
+	public interface DocObject : IDocObject
+	{
+	}
+
+	[ComImport, Guid("49865331-96B6-4D82-8F71-2775EA0438E6"), CoClass(typeof(EnumCtrlClass))]
+	public interface EnumCtrl : IEnumCtrl
+	{
+	}
+
+	[ComImport, Guid("D1976728-3913-4C77-A3C2-E16D5A757942"), CoClass(typeof(OperationCtrlClass))]
+	public interface OperationCtrl : IOperationCtrl, IRevNotify_Event
+	{
 	}
 
 	[ComImport, ClassInterface(ClassInterfaceType.None), TypeLibType((short)2), Guid("0E2071A3-84F8-4202-97DE-4EF8F1A47013")]

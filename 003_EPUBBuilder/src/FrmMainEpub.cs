@@ -1504,7 +1504,7 @@ namespace EPUBBuilder
             string DefalutCover = AppDomain.CurrentDomain.BaseDirectory + "Skin\\Default\\DefaultCover.jpg";
             if (File.Exists(DefalutCover))
             {
-                imgConver.Image = Image.FromFile(DefalutCover);
+                imgConver.Image = Image.FromStream(new FileStream(DefalutCover, FileMode.Open, FileAccess.Read));
                 imgConver.ImageLocation = DefalutCover;
                 FProj.BookInfoSetting.ImageFile = DefalutCover;
             }

@@ -4,7 +4,7 @@ using System.Threading;
 using WUL.Localization;
 using WUL.Engine;
 using CommonUnit;
-using CommonUnit.iniConfig;
+using static CommonUnit.iniConfig;
 
 namespace EPUBBuilder {
 	internal static class Program {
