@@ -1,4 +1,5 @@
-using System.Windows.Forms;
+using System;
+using System.Reflection;
 using CommonUnit;
 using WUL.Localization;
 
@@ -16,6 +17,10 @@ namespace EPUBBuilder.Tests
             if (Started)
                 return;
             Started = true;
+            // A program's base folder ends in a separator, which the code relies on; the test
+            // runner's folder does not.
+            AppDomainSetup Setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AppDomain.CurrentDomain);
+            Setup.ApplicationBase = PDFUtils.AddDirChar(Setup.ApplicationBase);
             CHeapLog.HeapLog = new CHeapLog();
             WUL.Engine.SkinEngine.ChangeSkin("Default");
             ML.DefaultLanguagesFolder = "Languages";
