@@ -167,6 +167,8 @@ namespace EPUBBuilder
 
             BoollonControl = new CommonUnit.RegionControl();
             BoollonControl.Visible = false;
+            BoollonControl.LostFocus += new EventHandler(RegionLostFocusEven);
+            lstFiles.MouseWheel += new MouseEventHandler(lstFilesMouseWheel);
             
 
             SetDefaultConver();

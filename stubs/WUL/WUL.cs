@@ -203,7 +203,13 @@ namespace WUL.Forms
         public string BackgroundSkin { get; set; }
     }
     public class WSCheckBox : CheckBox { }
-    public class WSProgressBar : ProgressBar { }
+    public class WSProgressBar : ProgressBar
+    {
+        public WSProgressBar()
+        {
+            SetStyle(ControlStyles.SupportsTransparentBackColor, true);
+        }
+    }
     public class WSColumnHeader : ColumnHeader { }
 
     public class WSSkinImage : PictureBox

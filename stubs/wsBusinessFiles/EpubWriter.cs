@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Security;
 using System.Text;
@@ -99,9 +98,9 @@ namespace wsBusinessFiles
             StringBuilder manifest = new StringBuilder(), spine = new StringBuilder(), navMap = new StringBuilder(), meta = new StringBuilder();
             if (File.Exists(target))
                 File.Delete(target);
-            using (ZipArchive zip = ZipFile.Open(target, ZipArchiveMode.Create))
+            StoredZip zip = new StoredZip();
             {
-                Entry(zip, "mimetype", "application/epub+zip", CompressionLevel.NoCompression);
+                Entry(zip, "mimetype", "application/epub+zip");
                 Entry(zip, "META-INF/container.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<container version=\"1.0\" xmlns=\"urn:oasis:names:tc:opendocument:xmlns:container\"><rootfiles><rootfile full-path=\"OEBPS/content.opf\" media-type=\"application/oebps-package+xml\"/></rootfiles></container>");
                 Entry(zip, "OEBPS/style.css", string.Format("body {{ margin: {0}pt {3}pt {1}pt {2}pt; }}\np {{ line-height: {4}%; margin: 0 0 {5}pt 0; }}\nh1 {{ text-align: center; }}\ndiv.image {{ text-align: center; }}\nimg {{ max-width: 100%; }}\n",
                     Info.mTop, Info.mBottom, Info.mLeft, Info.mRight, Info.mLineSpacing == 0 ? 100 : Info.mLineSpacing, Info.mPgSpacing));
@@ -153,40 +152,34 @@ namespace wsBusinessFiles
                     + "<meta name=\"dtb:depth\" content=\"1\"/><meta name=\"dtb:totalPageCount\" content=\"0\"/><meta name=\"dtb:maxPageNumber\" content=\"0\"/></head>"
                     + "<docTitle><text>" + Escape(title) + "</text></docTitle><navMap>" + navMap + "</navMap></ncx>");
             }
+            File.WriteAllBytes(target, zip.ToArray());
         }
 
         /// <summary>
         /// Stores an image under an EPUB media type: JPEG, PNG and GIF as they are, others as PNG.
         /// </summary>
-        private static string AddImage(ZipArchive zip, string file, string id, StringBuilder manifest)
+        private static string AddImage(StoredZip zip, string file, string id, StringBuilder manifest)
         {
             string ext = Path.GetExtension(file).ToLowerInvariant();
             string type = ext == ".jpg" || ext == ".jpeg" ? "image/jpeg" : ext == ".gif" ? "image/gif" : "image/png";
             string href = "images/" + id + (type == "image/jpeg" ? ".jpg" : type == "image/gif" ? ".gif" : ".png");
-            using (Stream output = zip.CreateEntry("OEBPS/" + href).Open())
             using (FileStream input = File.OpenRead(file))
+            using (MemoryStream output = new MemoryStream())
             {
                 if (ext == ".jpg" || ext == ".jpeg" || ext == ".gif" || ext == ".png")
                     input.CopyTo(output);
                 else
                     using (Image image = Image.FromStream(input))
-                    using (MemoryStream png = new MemoryStream())
-                    {
-                        image.Save(png, ImageFormat.Png);
-                        png.WriteTo(output);
-                    }
+                        image.Save(output, ImageFormat.Png);
+                zip.Add("OEBPS/" + href, output.ToArray());
             }
             manifest.Append("<item id=\"" + id + "\" href=\"" + href + "\" media-type=\"" + type + "\"/>");
             return href;
         }
 
-        private static void Entry(ZipArchive zip, string name, string text, CompressionLevel level = CompressionLevel.Optimal)
+        private static void Entry(StoredZip zip, string name, string text)
         {
-            using (Stream stream = zip.CreateEntry(name, level).Open())
-            {
-                byte[] bytes = new UTF8Encoding(false).GetBytes(text);
-                stream.Write(bytes, 0, bytes.Length);
-            }
+            zip.Add(name, new UTF8Encoding(false).GetBytes(text));
         }
 
         private static string Xhtml(string title, string body)
@@ -204,6 +197,84 @@ namespace wsBusinessFiles
         private static string Escape(string text)
         {
             return SecurityElement.Escape(Regex.Replace(text, "[\\x00-\\x08\\x0B\\x0C\\x0E-\\x1F]", ""));
+        }
+    }
+
+    /// <summary>
+    /// A ZIP archive of stored entries: the EPUB's mimetype must come first, uncompressed, which
+    /// mono's ZipArchive does not write.
+    /// </summary>
+    internal class StoredZip
+    {
+        private readonly MemoryStream Data = new MemoryStream();
+        private readonly MemoryStream Directory = new MemoryStream();
+        private int Count;
+        private static readonly uint[] Table = Enumerable.Range(0, 256).Select(n =>
+        {
+            uint c = (uint)n;
+            for (int k = 0; k < 8; k++)
+                c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
+            return c;
+        }).ToArray();
+
+        public void Add(string name, byte[] bytes)
+        {
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in bytes)
+                crc = Table[(crc ^ b) & 0xFF] ^ (crc >> 8);
+            crc ^= 0xFFFFFFFF;
+            byte[] fileName = Encoding.UTF8.GetBytes(name);
+            int offset = (int)Data.Length;
+            Header(new BinaryWriter(Data), 0x04034b50, crc, bytes.Length, fileName, -1);
+            Data.Write(bytes, 0, bytes.Length);
+            Header(new BinaryWriter(Directory), 0x02014b50, crc, bytes.Length, fileName, offset);
+            Count++;
+        }
+
+        /// <summary>
+        /// A local header (offset -1) or a central directory record, UTF-8 names, no time.
+        /// </summary>
+        private static void Header(BinaryWriter w, uint signature, uint crc, int size, byte[] name, int offset)
+        {
+            w.Write(signature);
+            if (offset >= 0)
+                w.Write((ushort)20);
+            w.Write((ushort)20);
+            w.Write((ushort)0x0800);
+            w.Write((ushort)0);
+            w.Write(0x00210000);
+            w.Write(crc);
+            w.Write(size);
+            w.Write(size);
+            w.Write((ushort)name.Length);
+            w.Write((ushort)0);
+            if (offset >= 0)
+            {
+                w.Write((ushort)0);
+                w.Write((ushort)0);
+                w.Write((ushort)0);
+                w.Write(0);
+                w.Write(offset);
+            }
+            w.Write(name);
+            w.Flush();
+        }
+
+        public byte[] ToArray()
+        {
+            MemoryStream result = new MemoryStream();
+            Data.WriteTo(result);
+            Directory.WriteTo(result);
+            BinaryWriter w = new BinaryWriter(result);
+            w.Write(0x06054b50);
+            w.Write(0);
+            w.Write((ushort)Count);
+            w.Write((ushort)Count);
+            w.Write((int)Directory.Length);
+            w.Write((int)Data.Length);
+            w.Write((ushort)0);
+            w.Flush();
+            return result.ToArray();
         }
     }
 }
