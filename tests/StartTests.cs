@@ -1,6 +1,3 @@
-using System;
-using System.Reflection;
-using System.Windows.Forms;
 using CommonUnit;
 using Xunit;
 
@@ -11,20 +8,17 @@ namespace EPUBBuilder.Tests
         [Fact]
         public void MainWindowOpensUnregisteredAndCreatesTheEngine()
         {
-            TestProgram.Start();
-            using (FrmMainEpub form = new FrmMainEpub(false))
+            TestProgram.Run(() =>
             {
-                form.Show();
-                DateTime until = DateTime.Now.AddSeconds(20);
-                while (form.FConvertObj.DocObjList == null && DateTime.Now < until)
-                    Application.DoEvents();
-
-                Assert.EndsWith("(Unregistered)", form.Text);
-                Assert.Equal(8, form.FConvertObj.DocObjList.Count);
-                Assert.NotNull(form.FConvertObj.FInDoc);
-                Assert.NotNull(form.FConvertObj.FOutDoc);
-                Assert.EndsWith("DefaultCover.jpg", form.FProj.BookInfoSetting.ImageFile);
-            }
+                using (FrmMainEpub Form = TestProgram.OpenMainWindow())
+                {
+                    Assert.EndsWith("(Unregistered)", Form.Text);
+                    Assert.Equal(8, Form.FConvertObj.DocObjList.Count);
+                    Assert.NotNull(Form.FConvertObj.FInDoc);
+                    Assert.NotNull(Form.FConvertObj.FOutDoc);
+                    Assert.EndsWith("DefaultCover.jpg", Form.FProj.BookInfoSetting.ImageFile);
+                }
+            });
         }
     }
 }

@@ -38,13 +38,16 @@ namespace wsBusinessFiles
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// pages is -1 when the target's folder is missing.
+        /// </summary>
         public override void Open(string fn, TCapability mode, out int pages)
         {
             Target = fn;
             Aborted = false;
             Chapters = new List<Chapter>();
             Notice = new List<string>();
-            pages = 0;
+            pages = Directory.Exists(Path.GetDirectoryName(fn)) ? 0 : -1;
         }
 
         public override void Control(uint flag, uint data)
