@@ -175,6 +175,18 @@ namespace CommonUnit
 
         #region Open
         /// <summary>
+        /// The desktop's opener: the shell on Windows, xdg-open elsewhere.
+        /// </summary>
+        private static Process StartOpener(string Target)
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Unix)
+                return Process.Start(Target);
+            if (!Target.Contains("://"))
+                Target = Target.Replace('\\', Path.DirectorySeparatorChar);
+            return Process.Start(new ProcessStartInfo("xdg-open", "\"" + Target.Replace("\"", "\\\"") + "\"") { UseShellExecute = false });
+        }
+
+        /// <summary>
         /// Starts the desktop's opener on the address; an empty address does nothing.
         /// </summary>
         public static void OpenUrl(string Url)
@@ -183,7 +195,7 @@ namespace CommonUnit
                 return;
             try
             {
-                Process.Start(Url);
+                StartOpener(Url);
             }
             catch (Exception e)
             {
@@ -200,9 +212,16 @@ namespace CommonUnit
         {
             if (!File.Exists(FileName))
                 return;
-            Process Opener = Process.Start(FileName);
-            if (bWait && Opener != null)
-                Opener.WaitForExit();
+            try
+            {
+                Process Opener = StartOpener(FileName);
+                if (bWait && Opener != null)
+                    Opener.WaitForExit();
+            }
+            catch (Exception e)
+            {
+                CHeapLog.HeapLog.Log("Open failed: " + e.Message);
+            }
         }
 
         /// <summary>

@@ -262,7 +262,11 @@ namespace WUL.Forms
             if (editor == null)
                 return;
             list.CustomEditor = editor;
-            editor.Bounds = SubItems[subItemIndex].Bounds;
+            // The list's own item area lies over its children, so the editor sits on the list's
+            // parent, over the sub-item.
+            Rectangle bounds = SubItems[subItemIndex].Bounds;
+            editor.Parent = list.Parent;
+            editor.Bounds = new Rectangle(list.Parent.PointToClient(list.PointToScreen(bounds.Location)), bounds.Size);
             editor.Text = text;
             editor.Visible = true;
             editor.BringToFront();
