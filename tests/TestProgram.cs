@@ -114,20 +114,23 @@ namespace EPUBBuilder.Tests
         }
 
         /// <summary>
-        /// Answers every modal dialog the action opens with its default button, and returns their
-        /// titles.
+        /// Answers every modal dialog the action opens, after handing it to OnDialog, and returns
+        /// their types' names.
         /// </summary>
-        public static List<string> AnswerDialogs(Action Action, DialogResult Answer = DialogResult.OK)
+        public static List<string> AnswerDialogs(Action Action, DialogResult Answer = DialogResult.OK, Action<Form> OnDialog = null)
         {
             List<string> Seen = new List<string>();
+            HashSet<Form> Handled = new HashSet<Form>();
             System.Windows.Forms.Timer Timer = new System.Windows.Forms.Timer { Interval = 100 };
             Timer.Tick += (s, e) =>
             {
                 foreach (Form Open in new List<Form>(Application.OpenForms.Cast()))
                 {
-                    if (Open.Modal && Open.Visible)
+                    if (Open.Modal && Open.Visible && Handled.Add(Open))
                     {
                         Seen.Add(Open.GetType().Name);
+                        if (OnDialog != null)
+                            OnDialog(Open);
                         Open.DialogResult = Answer;
                     }
                 }
@@ -142,6 +145,19 @@ namespace EPUBBuilder.Tests
                 Timer.Dispose();
             }
             return Seen;
+        }
+
+        /// <summary>
+        /// A private member of the form, as its designer code and handlers reach it.
+        /// </summary>
+        public static T Field<T>(object Owner, string Name)
+        {
+            return (T)Owner.GetType().GetField(Name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Owner);
+        }
+
+        public static void Call(object Owner, string Name, params object[] Arguments)
+        {
+            Owner.GetType().GetMethod(Name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Owner, Arguments);
         }
 
         private static IEnumerable<Form> Cast(this FormCollection Forms)
