@@ -129,9 +129,15 @@ namespace EPUBBuilder.Tests
                     if (Open.Modal && Open.Visible && Handled.Add(Open))
                     {
                         Seen.Add(Open.GetType().Name);
-                        if (OnDialog != null)
-                            OnDialog(Open);
-                        Open.DialogResult = Answer;
+                        Form Dialog = Open;
+                        // Answered from the dialog's own loop, so that the timer ticks again for
+                        // a dialog that this one opens.
+                        Dialog.BeginInvoke(new MethodInvoker(() =>
+                        {
+                            if (OnDialog != null)
+                                OnDialog(Dialog);
+                            Dialog.DialogResult = Answer;
+                        }));
                     }
                 }
             };
