@@ -171,9 +171,6 @@ namespace wsBusinessFilesLib
 					this.m_aEventSinkHelpers = null;
 				}
 			}
-			catch
-			{
-			}
 			finally
 			{
 				System.Threading.Monitor.Exit(this);
