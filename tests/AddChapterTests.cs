@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using CommonUnit;
 using Xunit;
 
@@ -45,6 +47,7 @@ namespace EPUBBuilder.Tests
                     CFileInfo Info = Form.FProj.Files.Single();
                     Assert.True(Info.UserPass);
                     Assert.False(Info.IsPassLock());
+                    Assert.All(TestProgram.Field<ImageList>(Form, "imageList1").Images.Cast<Bitmap>(), Image => Assert.Equal(255, Image.GetPixel(8, 8).A));
 
                     Info.UserPassWord = "wrong";
                     Assert.True(Form.FConvertObj.GetFileInfo(Info));

@@ -346,6 +346,13 @@ namespace WUL.Forms
             set { base.FocusedItem = base.Items[value]; }
         }
 
+        /// <summary>
+        /// Opens no update: mono's list lays out no item while one is open, and its callers read
+        /// item positions inside an update, as the skinned list allows.
+        /// </summary>
+        public new void BeginUpdate() { }
+        public new void EndUpdate() { }
+
         internal Control RaiseGetEditControl()
         {
             IntPtr handle = IntPtr.Zero;
