@@ -99,62 +99,58 @@ namespace wsBusinessFiles
             string uid = string.IsNullOrEmpty(ISBN) ? "urn:uuid:" + Guid.NewGuid() : ISBN;
             string title = string.IsNullOrEmpty(Title) ? Path.GetFileNameWithoutExtension(target) : Title;
             StringBuilder manifest = new StringBuilder(), spine = new StringBuilder(), navMap = new StringBuilder(), meta = new StringBuilder();
-            if (File.Exists(target))
-                File.Delete(target);
             StoredZip zip = new StoredZip();
+            Entry(zip, "mimetype", "application/epub+zip");
+            Entry(zip, "META-INF/container.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<container version=\"1.0\" xmlns=\"urn:oasis:names:tc:opendocument:xmlns:container\"><rootfiles><rootfile full-path=\"OEBPS/content.opf\" media-type=\"application/oebps-package+xml\"/></rootfiles></container>");
+            Entry(zip, "OEBPS/style.css", string.Format("body {{ margin: {0}pt {3}pt {1}pt {2}pt; }}\np {{ line-height: {4}%; margin: 0 0 {5}pt 0; }}\nh1 {{ text-align: center; }}\ndiv.image {{ text-align: center; }}\nimg {{ max-width: 100%; }}\n",
+                Info.mTop, Info.mBottom, Info.mLeft, Info.mRight, Info.mLineSpacing == 0 ? 100 : Info.mLineSpacing, Info.mPgSpacing));
+            manifest.Append("<item id=\"ncx\" href=\"toc.ncx\" media-type=\"application/x-dtbncx+xml\"/><item id=\"css\" href=\"style.css\" media-type=\"text/css\"/>");
+            string guide = "";
+            if (File.Exists(Cover))
             {
-                Entry(zip, "mimetype", "application/epub+zip");
-                Entry(zip, "META-INF/container.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<container version=\"1.0\" xmlns=\"urn:oasis:names:tc:opendocument:xmlns:container\"><rootfiles><rootfile full-path=\"OEBPS/content.opf\" media-type=\"application/oebps-package+xml\"/></rootfiles></container>");
-                Entry(zip, "OEBPS/style.css", string.Format("body {{ margin: {0}pt {3}pt {1}pt {2}pt; }}\np {{ line-height: {4}%; margin: 0 0 {5}pt 0; }}\nh1 {{ text-align: center; }}\ndiv.image {{ text-align: center; }}\nimg {{ max-width: 100%; }}\n",
-                    Info.mTop, Info.mBottom, Info.mLeft, Info.mRight, Info.mLineSpacing == 0 ? 100 : Info.mLineSpacing, Info.mPgSpacing));
-                manifest.Append("<item id=\"ncx\" href=\"toc.ncx\" media-type=\"application/x-dtbncx+xml\"/><item id=\"css\" href=\"style.css\" media-type=\"text/css\"/>");
-                string guide = "";
-                if (File.Exists(Cover))
-                {
-                    string href = AddImage(zip, Cover, "cover", manifest);
-                    meta.Append("<meta name=\"cover\" content=\"cover\"/>");
-                    Entry(zip, "OEBPS/coverpage.xhtml", Xhtml(title, "<div class=\"image\"><img src=\"" + href + "\" alt=\"" + Escape(title) + "\"/></div>"));
-                    manifest.Append("<item id=\"coverpage\" href=\"coverpage.xhtml\" media-type=\"application/xhtml+xml\"/>");
-                    spine.Append("<itemref idref=\"coverpage\"/>");
-                    guide = "<guide><reference type=\"cover\" title=\"Cover\" href=\"coverpage.xhtml\"/></guide>";
-                }
-                for (int i = 0; i < Chapters.Count; i++)
-                {
-                    string name = i < Names.Length && Names[i].Trim().Length > 0 ? Names[i] : Path.GetFileNameWithoutExtension(Chapters[i].Source);
-                    StringBuilder body = new StringBuilder("<h1>" + Escape(name) + "</h1>");
-                    foreach (Page page in Chapters[i].Pages)
-                    {
-                        if (page.Image != null)
-                            body.Append("<div class=\"image\"><img src=\"" + AddImage(zip, page.Image, "image" + (i + 1) + "_" + body.Length, manifest) + "\" alt=\"\"/></div>");
-                        foreach (string paragraph in page.Paragraphs)
-                            body.Append("<p>" + Escape(paragraph) + "</p>");
-                    }
-                    string id = "chapter" + (i + 1);
-                    Entry(zip, "OEBPS/" + id + ".xhtml", Xhtml(name, body.ToString()));
-                    manifest.Append("<item id=\"" + id + "\" href=\"" + id + ".xhtml\" media-type=\"application/xhtml+xml\"/>");
-                    spine.Append("<itemref idref=\"" + id + "\"/>");
-                    navMap.AppendFormat("<navPoint id=\"nav{0}\" playOrder=\"{0}\"><navLabel><text>{1}</text></navLabel><content src=\"{2}.xhtml\"/></navPoint>", i + 1, Escape(name), id);
-                }
-                if (Notice.Count > 0)
-                {
-                    Entry(zip, "OEBPS/notice.xhtml", Xhtml(title, string.Concat(Notice.Select(line => "<p>" + Escape(line) + "</p>"))));
-                    manifest.Append("<item id=\"notice\" href=\"notice.xhtml\" media-type=\"application/xhtml+xml\"/>");
-                    spine.Append("<itemref idref=\"notice\"/>");
-                }
-                DateTime date;
-                Entry(zip, "OEBPS/content.opf", "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<package xmlns=\"http://www.idpf.org/2007/opf\" version=\"2.0\" unique-identifier=\"BookId\">"
-                    + "<metadata xmlns:dc=\"http://purl.org/dc/elements/1.1/\" xmlns:opf=\"http://www.idpf.org/2007/opf\">"
-                    + "<dc:title>" + Escape(title) + "</dc:title>"
-                    + "<dc:language>" + Escape(string.IsNullOrEmpty(Language) ? "en" : Language) + "</dc:language>"
-                    + "<dc:identifier id=\"BookId\"" + (string.IsNullOrEmpty(ISBN) ? "" : " opf:scheme=\"ISBN\"") + ">" + Escape(uid) + "</dc:identifier>"
-                    + Element("dc:creator", Author, " opf:role=\"aut\"") + Element("dc:subject", Subject, "") + Element("dc:publisher", Publisher, "")
-                    + (DateTime.TryParse(CreateDate, out date) ? "<dc:date>" + date.ToString("yyyy-MM-dd") + "</dc:date>" : "")
-                    + Element("dc:description", Description, "") + meta + "</metadata>"
-                    + "<manifest>" + manifest + "</manifest><spine toc=\"ncx\">" + spine + "</spine>" + guide + "</package>");
-                Entry(zip, "OEBPS/toc.ncx", "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<ncx xmlns=\"http://www.daisy.org/z3986/2005/ncx/\" version=\"2005-1\"><head><meta name=\"dtb:uid\" content=\"" + Escape(uid) + "\"/>"
-                    + "<meta name=\"dtb:depth\" content=\"1\"/><meta name=\"dtb:totalPageCount\" content=\"0\"/><meta name=\"dtb:maxPageNumber\" content=\"0\"/></head>"
-                    + "<docTitle><text>" + Escape(title) + "</text></docTitle><navMap>" + navMap + "</navMap></ncx>");
+                string href = AddImage(zip, Cover, "cover", manifest);
+                meta.Append("<meta name=\"cover\" content=\"cover\"/>");
+                Entry(zip, "OEBPS/coverpage.xhtml", Xhtml(title, "<div class=\"image\"><img src=\"" + href + "\" alt=\"" + Escape(title) + "\"/></div>"));
+                manifest.Append("<item id=\"coverpage\" href=\"coverpage.xhtml\" media-type=\"application/xhtml+xml\"/>");
+                spine.Append("<itemref idref=\"coverpage\"/>");
+                guide = "<guide><reference type=\"cover\" title=\"Cover\" href=\"coverpage.xhtml\"/></guide>";
             }
+            for (int i = 0; i < Chapters.Count; i++)
+            {
+                string name = i < Names.Length && Names[i].Trim().Length > 0 ? Names[i] : Path.GetFileNameWithoutExtension(Chapters[i].Source);
+                StringBuilder body = new StringBuilder("<h1>" + Escape(name) + "</h1>");
+                foreach (Page page in Chapters[i].Pages)
+                {
+                    if (page.Image != null)
+                        body.Append("<div class=\"image\"><img src=\"" + AddImage(zip, page.Image, "image" + (i + 1) + "_" + body.Length, manifest) + "\" alt=\"\"/></div>");
+                    foreach (string paragraph in page.Paragraphs)
+                        body.Append("<p>" + Escape(paragraph) + "</p>");
+                }
+                string id = "chapter" + (i + 1);
+                Entry(zip, "OEBPS/" + id + ".xhtml", Xhtml(name, body.ToString()));
+                manifest.Append("<item id=\"" + id + "\" href=\"" + id + ".xhtml\" media-type=\"application/xhtml+xml\"/>");
+                spine.Append("<itemref idref=\"" + id + "\"/>");
+                navMap.AppendFormat("<navPoint id=\"nav{0}\" playOrder=\"{0}\"><navLabel><text>{1}</text></navLabel><content src=\"{2}.xhtml\"/></navPoint>", i + 1, Escape(name), id);
+            }
+            if (Notice.Count > 0)
+            {
+                Entry(zip, "OEBPS/notice.xhtml", Xhtml(title, string.Concat(Notice.Select(line => "<p>" + Escape(line) + "</p>"))));
+                manifest.Append("<item id=\"notice\" href=\"notice.xhtml\" media-type=\"application/xhtml+xml\"/>");
+                spine.Append("<itemref idref=\"notice\"/>");
+            }
+            DateTime date;
+            Entry(zip, "OEBPS/content.opf", "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<package xmlns=\"http://www.idpf.org/2007/opf\" version=\"2.0\" unique-identifier=\"BookId\">"
+                + "<metadata xmlns:dc=\"http://purl.org/dc/elements/1.1/\" xmlns:opf=\"http://www.idpf.org/2007/opf\">"
+                + "<dc:title>" + Escape(title) + "</dc:title>"
+                + "<dc:language>" + Escape(string.IsNullOrEmpty(Language) ? "en" : Language) + "</dc:language>"
+                + "<dc:identifier id=\"BookId\"" + (string.IsNullOrEmpty(ISBN) ? "" : " opf:scheme=\"ISBN\"") + ">" + Escape(uid) + "</dc:identifier>"
+                + Element("dc:creator", Author, " opf:role=\"aut\"") + Element("dc:subject", Subject, "") + Element("dc:publisher", Publisher, "")
+                + (DateTime.TryParse(CreateDate, out date) ? "<dc:date>" + date.ToString("yyyy-MM-dd") + "</dc:date>" : "")
+                + Element("dc:description", Description, "") + meta + "</metadata>"
+                + "<manifest>" + manifest + "</manifest><spine toc=\"ncx\">" + spine + "</spine>" + guide + "</package>");
+            Entry(zip, "OEBPS/toc.ncx", "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<ncx xmlns=\"http://www.daisy.org/z3986/2005/ncx/\" version=\"2005-1\"><head><meta name=\"dtb:uid\" content=\"" + Escape(uid) + "\"/>"
+                + "<meta name=\"dtb:depth\" content=\"1\"/><meta name=\"dtb:totalPageCount\" content=\"0\"/><meta name=\"dtb:maxPageNumber\" content=\"0\"/></head>"
+                + "<docTitle><text>" + Escape(title) + "</text></docTitle><navMap>" + navMap + "</navMap></ncx>");
             File.WriteAllBytes(target, zip.ToArray());
         }
 
