@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using CommonUnit;
 using Xunit;
@@ -67,6 +68,9 @@ namespace EPUBBuilder.Tests
                         Assert.Contains("An html chapter.", Read(Zip, "OEBPS/chapter7.xhtml"));
                         Assert.Contains("unregistered", Read(Zip, "OEBPS/notice.xhtml"));
                     }
+                    // The closing step's interval comes from this build's time per page, well
+                    // under the 720 ms that lengthens it.
+                    Assert.Equal(0, typeof(CConverter).GetField("InterValTime", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Form.FConvertObj));
                 }
                 Process Check = Process.Start(new ProcessStartInfo("java", "-jar /usr/bin/epubcheck \"" + OutFile + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
                 string Report = Check.StandardOutput.ReadToEnd() + Check.StandardError.ReadToEnd();
@@ -114,6 +118,31 @@ namespace EPUBBuilder.Tests
 
                     Assert.Equal(new[] { (int)EvenType.etFileError }, Notices);
                     Assert.Equal(-1, Form.FConvertObj.ErrorCode);
+                }
+            });
+        }
+
+        [Fact]
+        public void AChapterThatNoPlugInReadsEndsTheBuildWithAnError()
+        {
+            TestProgram.Run(() =>
+            {
+                string OutFile = Path.Combine(TestProgram.TempFolder(), "Book.epub");
+                using (FrmMainEpub Form = WindowWithChapters(OutFile))
+                {
+                    // Without Word no plug-in reads a .doc file.
+                    string Doc = Path.Combine(TestProgram.TempFolder(), "Old.doc");
+                    File.WriteAllText(Doc, "a Word file");
+                    Form.FProj.Files.Add(new CFileInfo { Source = Doc, FileMark = "Old", TotalPage = 1 });
+                    bool Finished = false, Failed = false;
+                    Form.FConvertObj.OnProgress += (s, type, w, l) => { Finished |= type == PostType.ConvertFileFinish && l == 1; Failed |= type == PostType.ConvertFinish; };
+                    Form.FConvertObj.VirtualProgress += (s, type, w, l) => { };
+                    Form.ConvertFile();
+                    TestProgram.Pump(() => Finished || Failed, 10);
+
+                    Assert.True(Failed);
+                    Assert.False(Finished);
+                    Assert.False(File.Exists(OutFile));
                 }
             });
         }

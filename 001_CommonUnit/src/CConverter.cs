@@ -392,7 +392,10 @@ namespace CommonUnit
             if (InObj == null || OutObj == null)
             {
                 CHeapLog.HeapLog.Log("DocObject create failed");
-                CloseFinish();
+                if (OnProgress != null)
+                {
+                    OnProgress(null, PostType.ConvertFinish, 0, 0);
+                }
                 return;
             }
 
@@ -426,6 +429,7 @@ namespace CommonUnit
                 {
                     CHeapLog.HeapLog.Log(WUL.Localization.ML.GetText("sFileconvertFaild"));
                     FErrorCode = -1;
+                    FPageList.CloseCurPageInAdaptor();
                     if (OnProgress != null)
                     {
                         OnProgress(null, PostType.ConvertFinish, 0, 0);
@@ -637,9 +641,9 @@ namespace CommonUnit
             catch (Exception e)
             {
                 PDFUtils.MsgBox("Enum dll failed" + e.ToString());
+                // A failed enumeration returns false, so Init checks FInDoc and FOutDoc itself.
+                return false;
             }
-            // Always returns true, even after an enumeration failure, so Init checks FInDoc and
-            // FOutDoc itself.
             return true;
         }
         public void Pause()
@@ -839,9 +843,8 @@ namespace CommonUnit
         }
         private void StartVirtualProgress()
         {
-            // On entry FConvertTotalTime holds the start tick set in StartFile. Subtracting it
-            // from the current tick turns it into the elapsed time.
-            FConvertTotalTime = PDFUtils.GetTickCount() - FConvertTotalTime;
+            // The elapsed time since Start stored the run's start tick.
+            FConvertTotalTime = PDFUtils.GetTickCount() - FConvertStartTime;
             long CountPerPageTime = FConvertTotalTime / FPageList.Count;
             FOnTimeCount = 0;
             FProgress = 0;

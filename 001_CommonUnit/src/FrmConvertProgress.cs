@@ -78,10 +78,12 @@ namespace CommonUnit
         /// <returns>如果转换成功返回真</returns>
         public static bool ShowConvertProgress(CEpubBookInfoConverter convert, CEpubBuilderProj proj)
         {
-            FrmConvertProgress frmProg = new FrmConvertProgress(convert, proj);
-            // True only when the build finished or the user answered the open-folder prompt; a
-            // cancel or an error gives false.
-            return frmProg.ShowDialog() == DialogResult.OK ? true : false;
+            using (FrmConvertProgress frmProg = new FrmConvertProgress(convert, proj))
+            {
+                // True only when the build finished or the user answered the open-folder prompt; a
+                // cancel or an error gives false.
+                return frmProg.ShowDialog() == DialogResult.OK ? true : false;
+            }
         }
 
         private bool CancelConvert()

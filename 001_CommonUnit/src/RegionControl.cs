@@ -204,11 +204,8 @@ namespace CommonUnit
         private void RegionControl_VisibleChanged(object sender, EventArgs e)
         {
             // Each time the hint appears the timer restarts, giving it 6500 ms before it hides
-            // itself.
-            if (this.Visible)
-            {
-                TimClose.Enabled = true;
-            }
+            // itself; hiding stops it.
+            TimClose.Enabled = this.Visible;
         }
 
 		protected override void Dispose(bool disposing)

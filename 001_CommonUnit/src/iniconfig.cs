@@ -245,6 +245,7 @@ namespace CommonUnit
             FSupportUpdate = ReadBool(iniOther, "SupportUpdate", true);
             FProductID = ReadInt(iniOther, "ProductID", 417);
             FIniDir = ReadString(iniOther, "InitDir", "");
+            FBetaEmail = ReadString(iniOther, "BetaEmail", "");
             FMutexName = ReadString(iniOther, "MutexName", "MutexName");
             FIsShowStartUp = ReadBool(iniOther, "IsShowStartUp", true);
 

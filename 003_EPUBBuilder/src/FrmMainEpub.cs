@@ -617,7 +617,7 @@ namespace EPUBBuilder
                                 break;
                             // .doc files are skipped, with one message at the end, when
                             // GetWordVersion returns an empty string.
-                            if (Path.GetExtension(FileName) == ".doc" && PDFUtils.GetWordVersion() == "")
+                            if (Path.GetExtension(FileName).ToLower() == ".doc" && PDFUtils.GetWordVersion() == "")
                             {
                                 strPassMessage = ML.GetText("sCannotLoadDocFile");
                             }
@@ -721,7 +721,7 @@ namespace EPUBBuilder
                     {
                         if (!CheckFileCount())
                             break;
-                        if (Path.GetExtension(FileName) == ".doc" && PDFUtils.GetWordVersion() == "")
+                        if (Ext == ".doc" && PDFUtils.GetWordVersion() == "")
                         {
                             strPassMessage = ML.GetText("sCannotLoadDocFile");
                         }
@@ -1427,7 +1427,12 @@ namespace EPUBBuilder
                     return;
                 try
                 {
-                    this.imgConver.Image = Image.FromFile(OpenConver.FileName);
+                    // Read from memory, so the file is not kept locked; the image it replaces is
+                    // released.
+                    Image OldImage = this.imgConver.Image;
+                    this.imgConver.Image = Image.FromStream(new MemoryStream(File.ReadAllBytes(OpenConver.FileName)));
+                    if (OldImage != null)
+                        OldImage.Dispose();
                     imgConver.ImageLocation = OpenConver.FileName;
                     FProj.BookInfoSetting.ImageFile = OpenConver.FileName;
                 }
@@ -1506,7 +1511,10 @@ namespace EPUBBuilder
             string DefalutCover = AppDomain.CurrentDomain.BaseDirectory + "Skin\\Default\\DefaultCover.jpg";
             if (File.Exists(DefalutCover))
             {
-                imgConver.Image = Image.FromStream(new FileStream(DefalutCover, FileMode.Open, FileAccess.Read));
+                Image OldImage = imgConver.Image;
+                imgConver.Image = Image.FromStream(new MemoryStream(File.ReadAllBytes(DefalutCover)));
+                if (OldImage != null)
+                    OldImage.Dispose();
                 imgConver.ImageLocation = DefalutCover;
                 FProj.BookInfoSetting.ImageFile = DefalutCover;
             }
