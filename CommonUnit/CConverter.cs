@@ -234,9 +234,9 @@ namespace CommonUnit
                             CConvertPageInfo Convertpage = new CConvertPageInfo(FileInfo);
                             Convertpage.FileInfo = FileInfo;
                             Convertpage.InAdapterInfo.FileIndex = i;
-                            Convertpage.InAdapterInfo.PageValue = (int)FileInfo.PageList[j];
+                            Convertpage.InAdapterInfo.PageValue = FileInfo.PageList[j];
                             Convertpage.InAdapterInfo.PageIndex = j;
-                            Convertpage.OutAdapterInfo.PageValue = (int)FileInfo.PageList[j];
+                            Convertpage.OutAdapterInfo.PageValue = FileInfo.PageList[j];
                             Convertpage.OutAdapterInfo.FileName = FileInfo.OutFile;
                             FPageList.Add(Convertpage);
                         }
@@ -312,7 +312,6 @@ namespace CommonUnit
         {
             CAdapterInfo InAdapter = new CAdapterInfo(FPageList[index].InAdapterInfo.FileName);
             uint FileCount = 0;
-            object obj;
             DocObject AdapterObj = null;
             FEnumCtrl.Reset(Plugins, out FileCount);
             System.Collections.IEnumerator pEnum;
@@ -325,8 +324,7 @@ namespace CommonUnit
             // enumerator yields more.
             while (pEnum.MoveNext() && FileCount > 0)
             {
-                obj = pEnum.Current;
-                index2 = (uint)obj;
+                index2 = (uint)pEnum.Current;
                 FEnumCtrl.Attrib(index2, out objInfo);
                 // Both type and version must match. If nothing matches, null is returned.
                 if (objInfo.mFileType == extname && objInfo.mFileVersion == verioname)
@@ -365,16 +363,16 @@ namespace CommonUnit
             // and pages that already have one keep it.
             if (FPageList[Index].InAdapterInfo.AdapterObj == null)
             {
-                DocObject FInObj = IndexOfDocObject(System.IO.Path.GetExtension(FPageList[0].InAdapterInfo.FileName));
+                DocObject FileInObj = IndexOfDocObject(System.IO.Path.GetExtension(FPageList[0].InAdapterInfo.FileName));
                 for (int i = 0; i < FPageList.Count; i++)
                 {
                     if (FPageList.IsStartPageInFile(i))
                     {
-                        FInObj = IndexOfDocObject(System.IO.Path.GetExtension(FPageList[i].InAdapterInfo.FileName));
+                        FileInObj = IndexOfDocObject(System.IO.Path.GetExtension(FPageList[i].InAdapterInfo.FileName));
                     }
                     if (FPageList[i].InAdapterInfo.AdapterObj == null)
                     {
-                        FPageList[i].InAdapterInfo.AdapterObj = FInObj;
+                        FPageList[i].InAdapterInfo.AdapterObj = FileInObj;
                     }
                 }
             }
@@ -574,9 +572,6 @@ namespace CommonUnit
         public bool GetDocObject()
         {
             uint FileCount = 0;
-            var _with1 = FProj.Setting.InFileItr;
-            var _with2 = FProj.Setting.OutFileItr;
-            object obj;
             string inFileVersioname = FProj.Setting.InFileItr.VersionName;
             string inFileExtname = FProj.Setting.InFileItr.ExtName;
             string outFileVersioname = FProj.Setting.OutFileItr.VersionName;
@@ -603,8 +598,7 @@ namespace CommonUnit
                 // input type and the first for the output type fill FInDoc and FOutDoc.
                 while (pEnum.MoveNext() && FileCount > 0)
                 {
-                    obj = pEnum.Current;
-                    uint index = (uint)obj;
+                    uint index = (uint)pEnum.Current;
                     FEnumCtrl.Attrib(index, out objInfo);
                     CHeapLog.HeapLog.Log(string.Format("FileType:{0:s} Version:{1:s}", objInfo.mFileType, objInfo.mFileVersion));
                     // The in and out checks are exclusive. A plug-in whose type matches the input
@@ -631,9 +625,7 @@ namespace CommonUnit
                     CDocObjectInfo info = new CDocObjectInfo();
                     info.ExtName = objInfo.mFileType;
                     info.Versioname = objInfo.mFileVersion;
-                    DocObject obj1;
-                    FEnumCtrl.DocObject(index, out obj1);
-                    info.DocObj = obj1;
+                    FEnumCtrl.DocObject(index, out info.DocObj);
                     DocObjList.Add(info);
                     FileCount--;
                 }
@@ -851,7 +843,7 @@ namespace CommonUnit
             FCloseing = true;
             // The threshold is 120 + 600 = 720 ms per page. At or below it no extra interval is
             // added, so the timer period is 120 ms.
-            if (CountPerPageTime < (long)(ClosePerPageTime + 20 * 30))
+            if (CountPerPageTime < ClosePerPageTime + 20 * 30)
             {
                 InterValTime = 0;
             }
@@ -859,8 +851,7 @@ namespace CommonUnit
             {
                 // Above the threshold, a twentieth of the excess is added per step. Example: 2720
                 // ms per page gives (2720-720)/20 = 100, so the period is 120 + 60*100 = 6120 ms.
-                long ttmpInterval = (CountPerPageTime - (ClosePerPageTime + 20 * 30)) / 20;
-                InterValTime = Convert.ToInt32(ttmpInterval);
+                InterValTime = Convert.ToInt32((CountPerPageTime - (ClosePerPageTime + 20 * 30)) / 20);
             }
             int countTime = (ClosePerPageTime + 60 * InterValTime);
             TimConvert = new System.Threading.Timer(TimCallConvert, null, 10, countTime);
@@ -1095,8 +1086,8 @@ namespace CommonUnit
                             // counts 100 and the current page adds the plug-in's level. Example: 4
                             // pages, CurIndex 1, mLevel 50 gives (100*1+50)/4 = 37.5, which rounds
                             // up to 38.
-                            double test = ((double)CConverter.emCtrlCommon * FPageList.CurIndex + Notify.mLevel) / Count;
-                            int progress = (int)Math.Ceiling(test);
+                            double exactProgress = ((double)CConverter.emCtrlCommon * FPageList.CurIndex + Notify.mLevel) / Count;
+                            int progress = (int)Math.Ceiling(exactProgress);
                             // Values above 100 are dropped instead of clamped, so the bar never
                             // goes past full.
                             if (progress <= CConverter.emCtrlCommon)
@@ -1186,7 +1177,7 @@ namespace CommonUnit
             PasswdInfo.mPages = -1;
             IntPtr buff = Marshal.AllocHGlobal(Marshal.SizeOf(PasswdInfo));
             Marshal.StructureToPtr(PasswdInfo, buff, false);
-            uint Param = (uint)(int)(IntPtr)buff;
+            uint Param = (uint)(int)buff;
             DocObject.Control(CConverter.emCtrlSetPasswd, Param);
             TPasswdInfo RsPasswdInfo = (TPasswdInfo)Marshal.PtrToStructure(buff, typeof(TPasswdInfo));
             FileInfo.TotalPage = RsPasswdInfo.mPages;

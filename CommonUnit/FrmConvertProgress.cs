@@ -48,7 +48,7 @@ namespace CommonUnit
 
             FConvert.OnProgress += new ProegressEvenHandle(MsgProgress);
             FConvert.VirtualProgress += new ProegressEvenHandle(MsgVirtualProgress);
-            this.Icon = new Icon(Application.StartupPath + "\\Skin\\Default\\pdf.ico");
+            this.Icon = new Icon(Application.StartupPath + DefineClass.AppIcon);
             // This label belongs to the finished panel and is filled in now; the name is cut to 20
             // characters for display.
             lblFileName.Text = string.Format(WUL.Localization.ML.GetText("sConvertFinished"), PDFUtils.TrunStr(Path.GetFileName(FProj.BookInfoSetting.OutFile), 20));
@@ -82,7 +82,7 @@ namespace CommonUnit
             {
                 // True only when the build finished or the user answered the open-folder prompt; a
                 // cancel or an error gives false.
-                return frmProg.ShowDialog() == DialogResult.OK ? true : false;
+                return frmProg.ShowDialog() == DialogResult.OK;
             }
         }
 

@@ -64,7 +64,7 @@ namespace CommonUnit
             }
 
             // The icon is optional; without the file the form keeps its default icon.
-            String str = System.Windows.Forms.Application.StartupPath + "\\Skin\\Default\\pdf.ico";
+            String str = System.Windows.Forms.Application.StartupPath + DefineClass.AppIcon;
 
             if (File.Exists(str))
             {
@@ -99,7 +99,7 @@ namespace CommonUnit
                 edtName.Text = "";
                 btnRegister.Visible = true;
 
-                this.Text = ProductConfig.AppTitle + "(Unregistered)"; 
+                this.Text = ProductConfig.AppTitle + DefineClass.Unregistered; 
             }
         }
 
@@ -309,9 +309,9 @@ namespace CommonUnit
         {
             // The form width follows the logo image plus 16 pixels; without the file the designer
             // width of 439 stays.
-            if (File.Exists(PDFUtils.AddDirChar(AppDomain.CurrentDomain.BaseDirectory) + @"Skin\Default\Logo.png"))
+            if (File.Exists(PDFUtils.AddDirChar(AppDomain.CurrentDomain.BaseDirectory) + DefineClass.LOGOIMAGE))
             {
-                ImageLogo.ImageLocation = PDFUtils.AddDirChar(AppDomain.CurrentDomain.BaseDirectory) + @"Skin\Default\Logo.png";
+                ImageLogo.ImageLocation = PDFUtils.AddDirChar(AppDomain.CurrentDomain.BaseDirectory) + DefineClass.LOGOIMAGE;
                 // Image.FromFile keeps the file open while the image is in use.
                 ImageLogo.Image = Image.FromFile(ImageLogo.ImageLocation);
                 ImageLogo.Height = ImageLogo.Image.Height;

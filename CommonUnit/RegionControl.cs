@@ -133,9 +133,9 @@ namespace CommonUnit
 				path.AddArc(rect.X, rect.Y + 30, 10, 10, 180, 90);
 				//箭头向上三角形
 				//↑
-                path.AddLine(rect.X+(int)(rect.Width/10)-6,rect.Y+30, rect.X + (int)(rect.Width / 10) - 6, rect.Y-2);
+                path.AddLine(rect.X+rect.Width/10-6,rect.Y+30, rect.X + rect.Width / 10 - 6, rect.Y-2);
 				//↖
-				path.AddLine(rect.X+(int)(rect.Width / 10)-6,rect.Y-2,rect.X+(int)(rect.Width/10)+14,rect.Y+30); //三角形下边
+				path.AddLine(rect.X+rect.Width / 10-6,rect.Y-2,rect.X+rect.Width/10+14,rect.Y+30); //三角形下边
 				//右上
 				path.AddArc(rect.Right - 11, rect.Y + 30, 10, 10, 270, 90);
 				//右下
@@ -149,9 +149,9 @@ namespace CommonUnit
 				path.AddArc(rect.Right - 11, rect.Bottom - 40, 10, 10, 0, 90);
 				//箭头向下三角形
 				//↙
-                path.AddCurve(new Point[]{new Point(rect.X+(int)(rect.Width/10)+14,rect.Bottom-30),new Point(rect.X+(int)(rect.Width/10)+4,rect.Bottom-15),new Point(rect.X+(int)(rect.Width/10)-6,rect.Bottom)},1);
+                path.AddCurve(new Point[]{new Point(rect.X+rect.Width/10+14,rect.Bottom-30),new Point(rect.X+rect.Width/10+4,rect.Bottom-15),new Point(rect.X+rect.Width/10-6,rect.Bottom)},1);
 				//↓
-                path.AddCurve(new Point[] { new Point(rect.X + (int)(rect.Width / 10) - 6, rect.Bottom), new Point(rect.X + (int)(rect.Width / 10) - 6, rect.Bottom - 15), new Point(rect.X + (int)(rect.Width / 10) - 6, rect.Bottom - 30) }, 1);
+                path.AddCurve(new Point[] { new Point(rect.X + rect.Width / 10 - 6, rect.Bottom), new Point(rect.X + rect.Width / 10 - 6, rect.Bottom - 15), new Point(rect.X + rect.Width / 10 - 6, rect.Bottom - 30) }, 1);
 				//左下
 				path.AddArc(rect.X, rect.Bottom - 40, 10, 10, 90, 90);				
 				//左上

@@ -232,8 +232,7 @@ namespace CommonUnit
         {
             // The match ignores case, so "ffpdf" and "FFPDF" both parse; a name that is not a
             // FileFormat member throws, and nothing here catches it.
-            Object obj = Enum.Parse(typeof(FileFormat),format, true);
-            return (FileFormat)obj;
+            return (FileFormat)Enum.Parse(typeof(FileFormat),format, true);
         }
 
         /// <summary>
@@ -243,7 +242,7 @@ namespace CommonUnit
         private void LoadOther()
         {            
             FSupportUpdate = ReadBool(iniOther, "SupportUpdate", true);
-            FProductID = ReadInt(iniOther, "ProductID", 417);
+            FProductID = ReadInt(iniOther, "ProductID", DefineClass.PROD_PDFTOWORD_CYROLIX);
             FIniDir = ReadString(iniOther, "InitDir", "");
             FBetaEmail = ReadString(iniOther, "BetaEmail", "");
             FMutexName = ReadString(iniOther, "MutexName", "MutexName");
@@ -456,10 +455,9 @@ namespace CommonUnit
         {
             // Also creates an empty Config.ini if it is missing, because the constructor checks
             // that path.
-            iniConfig INI1 = new iniConfig(AppDomain.CurrentDomain.BaseDirectory + "PdfCBSConfig.ws");
+            iniConfig CBSConfig = new iniConfig(AppDomain.CurrentDomain.BaseDirectory + "PdfCBSConfig.ws");
             // If the key is missing, HomePage is returned, so this needs Load to have run first.
-            string strValue = INI1.IniReadValue("WSURL","RegisterPage",ProductConfig.HomePage);
-            return strValue;
+            return CBSConfig.IniReadValue("WSURL","RegisterPage",ProductConfig.HomePage);
         }
 
         public static string ReadString(string Section, string Ident, string Default)

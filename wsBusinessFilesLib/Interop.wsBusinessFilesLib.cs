@@ -65,7 +65,7 @@ namespace wsBusinessFilesLib
 			// These bytes form the interface ID that identifies the connection point to look up.
 			Guid guid = new Guid(new byte[] { 115, 82, 153, 108, 210, 88, 223, 72, 157, 211, 222, 13, 250, 23, 90, 76 });
 			this.m_ConnectionPointContainer.FindConnectionPoint(ref guid, out connectionPoint);
-			this.m_ConnectionPoint = (ComTypes.IConnectionPoint)connectionPoint;
+			this.m_ConnectionPoint = connectionPoint;
 			this.m_aEventSinkHelpers = new System.Collections.ArrayList();
 		}
 
