@@ -78,7 +78,7 @@ namespace EPUBBuilder
 
         public void SetButtonEnabled(WUL.Forms.WSButton btn, bool b_Enabled)
         {
-            ((Control)btn).Enabled = b_Enabled;
+            btn.Enabled = b_Enabled;
         }
 
         public delegate void InitLiveUpdate();
@@ -158,9 +158,9 @@ namespace EPUBBuilder
             UpdateUI();
 
             SetEditEven();
-            if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + "\\Skin\\Default\\pdf.ico"))
+            if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + DefineClass.AppIcon))
             {
-                this.Icon = new System.Drawing.Icon(AppDomain.CurrentDomain.BaseDirectory + "\\Skin\\Default\\pdf.ico");
+                this.Icon = new System.Drawing.Icon(AppDomain.CurrentDomain.BaseDirectory + DefineClass.AppIcon);
             }            
             lstFiles.BorderColor = Color.FromArgb(248, 246, 237);          
             lstFiles.BackColor = Color.FromArgb(248, 246, 237);
@@ -182,8 +182,7 @@ namespace EPUBBuilder
             // designer width stays.
             try
             {
-                int i = lstFiles.Columns[1].Width;
-                edtFile.Width = i;
+                edtFile.Width = lstFiles.Columns[1].Width;
             }
             catch { }
         }
@@ -208,7 +207,7 @@ namespace EPUBBuilder
         /// </summary>
         private void LoadProj()
         {
-            string FileName = CommonUnit.PDFUtils.AddDirChar(Application.StartupPath) + "Temp\\" + "EPUBBuilder.epb";
+            string FileName = CommonUnit.PDFUtils.AddDirChar(Application.StartupPath) + "Temp\\" + DefineClass.EPUBProjectName;
             if (!File.Exists(FileName))
                 return;
             CommonUnit.CEpubBookInfoSetting Br = CommonUnit.CEpubBookInfoSetting.LoadFile(FileName);
@@ -323,7 +322,7 @@ namespace EPUBBuilder
             }
             else
             {
-                PDFUtils.MsgBox(string.Format(ML.GetText("sInvalidFileNameHint"), "\\ /: * ? \" < > |"));
+                PDFUtils.MsgBox(string.Format(ML.GetText("sInvalidFileNameHint"), DefineClass.InvalidFileChar));
                 PDFUtils.PostMessage(lstFiles.Handle, WM_LBUTTONUP, 0, 0);
                 this.lstFiles.Items[i].SubItems[1].Text = file.FileMark;
                 this.edtFile.Text = file.FileMark;
@@ -396,8 +395,7 @@ namespace EPUBBuilder
                     // Moves the row above down into the selected slot. For example, with the
                     // selection at 3, row 2 is removed and reinserted at 3, so the selected item
                     // ends up at 2.
-                    WSListViewItem iSwap = new WSListViewItem();
-                    iSwap = (WSListViewItem)lstFiles.Items[iIndex - 1].Clone();
+                    WSListViewItem iSwap = (WSListViewItem)lstFiles.Items[iIndex - 1].Clone();
                     lstFiles.Items.RemoveAt(iIndex - 1);
                     FProj.Files.RemoveAt(iIndex - 1);
 
@@ -421,8 +419,7 @@ namespace EPUBBuilder
                 {
                     // Mirror of the upward move: row iIndex+1 is removed and reinserted at iIndex,
                     // so the selected item shifts down by one.
-                    WSListViewItem iSwap = new WSListViewItem();
-                    iSwap = (WSListViewItem)lstFiles.Items[iIndex + 1].Clone();
+                    WSListViewItem iSwap = (WSListViewItem)lstFiles.Items[iIndex + 1].Clone();
                     lstFiles.Items.RemoveAt(iIndex + 1);
                     FProj.Files.RemoveAt(iIndex + 1);
 
@@ -499,12 +496,12 @@ namespace EPUBBuilder
         /// <param name="FileNames"></param>
         public void SetFileExtension(string[] FileNames)
         {
-            DragFileToListView(FileNames, ".pdf, .doc, .docx, .html, .htm, .xhtml, .txt, .epub, .chm, .jpg, .jpeg, .png, .bmp, .gif, .tiff");
+            DragFileToListView(FileNames, DefineClass.CANADDFILEEXTNAME);
         }
 
         public void AddFormatDocumentFile()
         {
-            addfiles("Word文档(*.docx, *.doc)|*.docx;*.doc|html文档(*.html, *.htm, *.xhtml)|*.html; *.htm; *.xhtml|纯文本文件(*.txt)|*.txt|EPUB格式(*.epub)|*.epub|Chm格式(*.chm)|*.chm|Adobe PDF Files (*.pdf)|*.pdf|图片格式(*.JPG;*.PNG;*.BMP;*.GIF;*.TIFF;*.TIF;*.JPEG)|*.jpg;*.jpeg;*.png;*.bmp;*.gif;*.tiff;*.tif|所有格式(*.*)|*.docx; *.doc; *.txt;*.html;*.htm; *.xhtml; *.epub;*.chm;*.pdf;*.jpg;*.png;*.bmp;*.gif;*.tiff;*.tif;*.jpeg");
+            addfiles(DefineClass.ADDMULTIFILEFILTER);
         }
 
         /// <summary>
@@ -610,7 +607,7 @@ namespace EPUBBuilder
                         string FileName = FileNames[i];
                         // The extension is looked up as a substring of this list, so for example
                         // ".tif" is accepted because it occurs inside ".tiff".
-                        int iIndex = ".pdf, .doc, .docx, .html, .htm, .xhtml, .txt, .epub, .chm, .jpg, .jpeg, .png, .bmp, .gif, .tiff".IndexOf(Path.GetExtension(FileName).ToLower());
+                        int iIndex = DefineClass.CANADDFILEEXTNAME.IndexOf(Path.GetExtension(FileName).ToLower());
                         if (iIndex >= 0)
                         {
                             if (!CheckFileCount())
@@ -672,7 +669,7 @@ namespace EPUBBuilder
         public bool CheckLongFileName()
         {
             string OutFile = FProj.BookInfoSetting.OutFile;
-            if (OutFile.Length > 230)
+            if (OutFile.Length > DefineClass.FileNameMaxLength)
             {
                 string strMessage = string.Format(ML.GetText("sFileNameOverLong"), OutFile);
                 MessageBox.Show(this, strMessage, iniConfig.ProductConfig.AppTitle);
@@ -774,7 +771,7 @@ namespace EPUBBuilder
             this.lstFiles.BeginUpdate();
             for (int i = 0; i < FProj.Files.Count; i++)
             {
-                CFileInfo FileInfo = (CFileInfo)FProj.Files[i];
+                CFileInfo FileInfo = FProj.Files[i];
                 WSListViewItem Li = new WSListViewItem();
                 Li.Text = "Chapter " + (i + 1).ToString();
                 Li.SubItems.Add(FileInfo.FileMark);
@@ -782,9 +779,9 @@ namespace EPUBBuilder
                 Li.UseItemStyleForSubItems = false;
                 // ImageIndex 0 is the image keyed "Lock" and 1 the one keyed "Unlock"; a protected
                 // file whose IsPassLock() is true shows as unlocked.
-                if (((CFileInfo)FProj.Files[i]).UserPass)
+                if (FProj.Files[i].UserPass)
                 {
-                    if (((CFileInfo)FProj.Files[i]).IsPassLock())
+                    if (FProj.Files[i].IsPassLock())
                     {
                         Li.ImageIndex = 1;
                     }
@@ -928,8 +925,7 @@ namespace EPUBBuilder
             {
                 DefaultName = FProj.Files[0].FileMark;
             }
-            string TemFileName = CommonUnit.PDFUtils.GetOutputFileName(DefaultName, ".epub");
-            FProj.BookInfoSetting.OutFile = TemFileName;
+            FProj.BookInfoSetting.OutFile = CommonUnit.PDFUtils.GetOutputFileName(DefaultName, ".epub");
         }
 
         /// <summary>
@@ -1053,12 +1049,12 @@ namespace EPUBBuilder
             }
             // With the default cover or no cover, a cover is drawn from the default image with the
             // title and author; on success Temp\CoverTemp.jpg becomes the book cover.
-            if (string.Compare(imgConver.ImageLocation, AppDomain.CurrentDomain.BaseDirectory + "Skin\\Default\\DefaultCover.jpg", true) == 0 || string.IsNullOrEmpty(FProj.BookInfoSetting.ImageFile))
+            if (string.Compare(imgConver.ImageLocation, AppDomain.CurrentDomain.BaseDirectory + DefineClass.DefaultConverPath, true) == 0 || string.IsNullOrEmpty(FProj.BookInfoSetting.ImageFile))
             {
-                if (PDFUtils.DrawConver(AppDomain.CurrentDomain.BaseDirectory + "Skin\\Default\\DefaultCover.jpg",
+                if (PDFUtils.DrawConver(AppDomain.CurrentDomain.BaseDirectory + DefineClass.DefaultConverPath,
                     FProj.BookInfoSetting.Title, FProj.BookInfoSetting.Author))
                 {
-                    FProj.BookInfoSetting.ImageFile = AppDomain.CurrentDomain.BaseDirectory + "Temp\\CoverTemp.jpg";
+                    FProj.BookInfoSetting.ImageFile = AppDomain.CurrentDomain.BaseDirectory + DefineClass.CovertPathTmp;
                 }
             }
             if (string.IsNullOrEmpty(FProj.BookInfoSetting.ImageFile))
@@ -1235,16 +1231,14 @@ namespace EPUBBuilder
         private void cmConver_Opening(object sender, CancelEventArgs e)
         {
             this.tmAddConver.Enabled = !FConverting;
-            bool issystemcover = (imgConver.ImageLocation != AppDomain.CurrentDomain.BaseDirectory + "Skin\\Default\\DefaultCover.jpg");
+            bool issystemcover = (imgConver.ImageLocation != AppDomain.CurrentDomain.BaseDirectory + DefineClass.DefaultConverPath);
             this.tmDeleteConver.Enabled = FConverting || string.IsNullOrEmpty(imgConver.ImageLocation) ? false : issystemcover;
-            this.tmDefaultConver.Enabled = FConverting || !File.Exists(AppDomain.CurrentDomain.BaseDirectory + "Skin\\Default\\DefaultCover.jpg") ? false : issystemcover;
+            this.tmDefaultConver.Enabled = FConverting || !File.Exists(AppDomain.CurrentDomain.BaseDirectory + DefineClass.DefaultConverPath) ? false : issystemcover;
         }
 
         private void cmConver_Closed(object sender, ToolStripDropDownClosedEventArgs e)
         {
-            Point point = Cursor.Position;
-            Point p = new Point(point.X, Cursor.Position.Y);
-            Point client_p = this.PointToClient(p);
+            Point client_p = this.PointToClient(Cursor.Position);
             if (!imgConver.Bounds.Contains(client_p))
             {
                 ttCoverHint.Hide(imgConver);
@@ -1274,8 +1268,8 @@ namespace EPUBBuilder
                 {
                     Directory.CreateDirectory(FilePath);
                 }
-                string FileName = FilePath + "EPUBBuilder.epb";
-                CommonUnit.CEpubBookInfoSetting.SaveFile(FileName, (object)FProj.BookInfoSetting);
+                string FileName = FilePath + DefineClass.EPUBProjectName;
+                CommonUnit.CEpubBookInfoSetting.SaveFile(FileName, FProj.BookInfoSetting);
             }
         }
 
@@ -1295,7 +1289,7 @@ namespace EPUBBuilder
                     ttInvalidHint.Active = true;
                     TimCloseHint.Enabled = true;
                     ttShowFileName.Active = false;
-                    ttInvalidHint.Show(string.Format(ML.GetText("sInvalidFileNameHint"), "\\ /: * ? \" < > |"), lstFiles, rect.X, rect.Bottom, 3000);
+                    ttInvalidHint.Show(string.Format(ML.GetText("sInvalidFileNameHint"), DefineClass.InvalidFileChar), lstFiles, rect.X, rect.Bottom, 3000);
                 }
                 e.KeyChar = (char)0;
                 return;
@@ -1358,9 +1352,7 @@ namespace EPUBBuilder
 
         private void imgConver_MouseLeave(object sender, EventArgs e)
         {  
-            Point point = Cursor.Position;
-            Point p = new Point(point.X, Cursor.Position.Y);
-            Point client_p = this.PointToClient(p);
+            Point client_p = this.PointToClient(Cursor.Position);
             if (!imgConver.Bounds.Contains(client_p))
             {
                 ttCoverHint.Hide(imgConver);
@@ -1398,7 +1390,7 @@ namespace EPUBBuilder
         private void imgConver_DoubleClick(object sender, EventArgs e)
         {
             ChangeConverImage();
-            string DefalutCover = AppDomain.CurrentDomain.BaseDirectory + "Skin\\Default\\DefaultCover.jpg";
+            string DefalutCover = AppDomain.CurrentDomain.BaseDirectory + DefineClass.DefaultConverPath;
             if (string.IsNullOrEmpty(imgConver.ImageLocation))
             {
                 IsShowCoverHint = true;
@@ -1423,7 +1415,7 @@ namespace EPUBBuilder
             {
                 if (!File.Exists(OpenConver.FileName))
                     return;
-                if (".jpg, .bmp, .png, .gif, .tiff, .jpeg, .tif".IndexOf(Path.GetExtension(OpenConver.FileName).ToLower()) < 0)
+                if (DefineClass.ImageExtName.IndexOf(Path.GetExtension(OpenConver.FileName).ToLower()) < 0)
                     return;
                 try
                 {
@@ -1477,7 +1469,7 @@ namespace EPUBBuilder
             }
             else
             {
-                Text = iniConfig.ProductConfig.AppTitle + "(Unregistered)";
+                Text = iniConfig.ProductConfig.AppTitle + DefineClass.Unregistered;
             }
             // Shrinks the form by 28 pixels after load.
             base.Height -= 28;
@@ -1486,7 +1478,7 @@ namespace EPUBBuilder
         private void tmAddConver_Click(object sender, EventArgs e)
         {
             ChangeConverImage();
-            string DefalutCover = AppDomain.CurrentDomain.BaseDirectory + "Skin\\Default\\DefaultCover.jpg";
+            string DefalutCover = AppDomain.CurrentDomain.BaseDirectory + DefineClass.DefaultConverPath;
             if (string.Compare(imgConver.ImageLocation, DefalutCover, true) == 0)
             {
                 IsShowCoverHint = true;
@@ -1508,7 +1500,7 @@ namespace EPUBBuilder
 
         private void SetDefaultConver()
         {
-            string DefalutCover = AppDomain.CurrentDomain.BaseDirectory + "Skin\\Default\\DefaultCover.jpg";
+            string DefalutCover = AppDomain.CurrentDomain.BaseDirectory + DefineClass.DefaultConverPath;
             if (File.Exists(DefalutCover))
             {
                 Image OldImage = imgConver.Image;
@@ -1625,7 +1617,7 @@ namespace EPUBBuilder
             }
             else
             {
-                Text = iniConfig.ProductConfig.AppTitle + "(Unregistered)";
+                Text = iniConfig.ProductConfig.AppTitle + DefineClass.Unregistered;
             }
         }
 
@@ -1653,8 +1645,7 @@ namespace EPUBBuilder
                 return;
             if (!IsAllowDrag)
                 return;
-            WSListViewItem Li = ((WSListViewItem)e.Item);
-            DragItem = Li;
+            DragItem = (WSListViewItem)e.Item;
             IsDrag = true;
         }
 

@@ -41,14 +41,12 @@ namespace EPUBBuilder {
 			PDFUtils.InitReg();
 			PDFUtils.CheckDownLoadRegInfo();
 
-			string[] _args = Environment.GetCommandLineArgs();
-
             Mutex mutex;
-			bool n;
-			// Owning the named mutex marks this as the first copy; a second copy gets n false and
-			// only brings the existing window forward.
-			mutex = new Mutex(true, ProductConfig.MutexName, out n);
-			if (n) {
+			bool bCreatedNew;
+			// Owning the named mutex marks this as the first copy; a second copy gets bCreatedNew
+			// false and only brings the existing window forward.
+			mutex = new Mutex(true, ProductConfig.MutexName, out bCreatedNew);
+			if (bCreatedNew) {
 				string sLog = string.Format("-----------{0} Start Version:[{1}]-----------", ProductConfig.AppTitle, Application.ProductVersion.Substring(0, 5));
 
 				CHeapLog.HeapLog.Log("");
@@ -78,8 +76,7 @@ namespace EPUBBuilder {
 				hwnd = PDFUtils.FindWindow(null, ProductConfig.AppTitle);
 				if (hwnd == IntPtr.Zero)
 				{
-                    hwnd = PDFUtils.FindWindow(null, ProductConfig.AppTitle + "(Unregistered)");
-					hwnd = PDFUtils.FindWindow(null, ProductConfig.AppTitle + "(Unregistered)");
+					hwnd = PDFUtils.FindWindow(null, ProductConfig.AppTitle + DefineClass.Unregistered);
 				}
 
 				PDFUtils.ShowWindowAsync(hwnd, 1);
