@@ -313,7 +313,7 @@ namespace CommonUnit
                     int Margin = Cover.Width / 10;
                     g.DrawString(Title ?? "", TitleFont, Brushes.Black, new RectangleF(Margin, Cover.Height / 4, Cover.Width - 2 * Margin, Cover.Height / 3), Center);
                     g.DrawString(Author ?? "", AuthorFont, Brushes.Black, new RectangleF(Margin, Cover.Height * 2 / 3, Cover.Width - 2 * Margin, Cover.Height / 4), Center);
-                    using (FileStream Output = File.Create(AddDirChar(Folder) + "CoverTemp.jpg"))
+                    using (FileStream Output = File.Create(AddDirChar(AppDomain.CurrentDomain.BaseDirectory) + DefineClass.CovertPathTmp))
                     {
                         Cover.Save(Output, ImageFormat.Jpeg);
                     }
